@@ -1,8 +1,11 @@
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MudBlazor.Services;
 using Dalrazo.Inyecciones.Configuraciones;
 using Dalrazo.Inyecciones.Modelos;
+using Dalrazo.Blazor.Configuraciones;
+using Dalrazo.Blazor.Servicios;
 
 namespace Dalrazo.Blazor;
 
@@ -12,6 +15,10 @@ public class Modulo : IModulo
     {
         // Registers the MudBlazor services that the table component depends on.
         p_opciones.Inyecciones().Usa(services => services.AddMudServices());
+        // The cookie service, with its expiry minutes bound from the section of that name.
+        p_opciones.Inyecciones().Usa(services => services
+            .AddScoped<IServicioDeCookies, ServicioDeCookies>()
+            .Configure<OpcionesDeCookies>(p_configuracion.GetSection(nameof(OpcionesDeCookies))));
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ using MudBlazor;
 
 namespace Dalrazo.Blazor.Componentes;
 /// <summary>
-/// Page frame built by hand in BuildRenderTree: theme, dialog and snackbar providers, then a layout
+/// Page frame built by hand in BuildRenderTree: theme, dialog, snackbar and popover providers, then a layout
 /// with a top bar, a drawer chosen by screen size, and the page body.
 /// </summary>
 public class BaseLayout : LayoutComponentBase
@@ -34,7 +34,7 @@ public class BaseLayout : LayoutComponentBase
         // sizes, mini drawer width and bar height.
         theme = new MudTheme()
         {
-            Palette = new Palette()
+            PaletteLight = new PaletteLight()
             {
                 Primary = "#6ECBB8",
                 PrimaryDarken = "#2F4858",
@@ -95,6 +95,8 @@ public class BaseLayout : LayoutComponentBase
         builder.CloseComponent();
         builder.OpenComponent<MudSnackbarProvider>(3);
         builder.CloseComponent();
+        builder.OpenComponent<MudPopoverProvider>(28);
+        builder.CloseComponent();
         builder.OpenComponent<MudLayout>(4);
         builder.AddAttribute(5, "ChildContent", (RenderFragment)(layout =>
         {
@@ -124,16 +126,15 @@ public class BaseLayout : LayoutComponentBase
                 // Hidden at Xs, so the mini drawer shows on Sm and wider screens.
                 puntos.OpenComponent<MudHidden>(18);
                 puntos.AddAttribute(19, "Breakpoint", Breakpoint.Xs);
-                // Mini variant keeps its open state; the style starts it below the bar and
-                // shortens it by the bar height.
-                puntos.AddAttribute(20, "ChildContent", Cajon(DrawerVariant.Mini, true,
+                // Mini variant; the style starts it below the bar and shortens it by the bar height.
+                puntos.AddAttribute(20, "ChildContent", Cajon(DrawerVariant.Mini,
                     "margin-top: var(--mud-appbar-height); height: calc(100% - var(--mud-appbar-height));"));
                 puntos.CloseComponent();
 
                 // Hidden at SmAndUp, so the temporary overlay drawer only appears on Xs screens.
                 puntos.OpenComponent<MudHidden>(21);
                 puntos.AddAttribute(22, "Breakpoint", Breakpoint.SmAndUp);
-                puntos.AddAttribute(23, "ChildContent", Cajon(DrawerVariant.Temporary, false,
+                puntos.AddAttribute(23, "ChildContent", Cajon(DrawerVariant.Temporary,
                     "        margin-top: calc(var(--mud-appbar-height) - var(--mud-appbar-height)/8) !important;\n        height: calc(100% - calc(var(--mud-appbar-height) - var(--mud-appbar-height)/8));"));
                 puntos.CloseComponent();
             }));
@@ -151,16 +152,14 @@ public class BaseLayout : LayoutComponentBase
     }
 
     /// <summary>
-    /// Both drawers differ only in variant, state keeping and style; the open flag and menu items
-    /// are shared.
+    /// Both drawers differ only in variant and style; the open flag and menu items are shared.
     /// </summary>
-    private RenderFragment Cajon(DrawerVariant variante, bool preservarEstado, string estilo) => cajon =>
+    private RenderFragment Cajon(DrawerVariant variante, string estilo) => cajon =>
     {
         cajon.OpenComponent<MudDrawer>(0);
         cajon.AddAttribute(1, "Color", Color.Secondary);
         cajon.AddAttribute(2, "Variant", variante);
         cajon.AddAttribute(3, "OpenMiniOnHover", false);
-        cajon.AddAttribute(4, "PreserveOpenState", preservarEstado);
         cajon.AddAttribute(5, "Style", estilo);
         cajon.AddAttribute(6, "Open", _drawerOpen);
         // Two-way binding: closing the drawer from inside (such as clicking outside a temporary

@@ -9,21 +9,19 @@ namespace Dalrazo.Blazor.Componentes;
 public partial class DalrazoTabla<T>
 {
     readonly List<DatoValorDeFiltro> sinFiltros = new(0);
-    EstadoTabla estadoTabla = new();
-    MudTable<T>? referenciaATablaMudBlazor;
     List<string> sugerenciasDeBusqueda = new();
     readonly List<T> tablaVacia = new(0);
 
     /// <summary>
     /// The MudBlazor table state passed in is not read; paging, sorting and searches come from
-    /// estadoTabla instead.
+    /// estado instead.
     /// </summary>
-    async Task<TableData<T>> CargaDatosDeTabla(TableState p_estadoTablaMudBlazor)
+    async Task<TableData<T>> CargaDatosDeTabla(TableState p_estadoMudBlazor)
     {
         
         var resultado = new DatosDeTabla<T>
         {
-            Filtros = GeneraFiltrosParaFormatoColeccion(estadoTabla.EstadoFiltros)
+            Filtros = GeneraFiltrosParaFormatoColeccion(estado.EstadoFiltros)
         };
         
         await BusquedaDeDatosPaginados(resultado);
@@ -35,7 +33,7 @@ public partial class DalrazoTabla<T>
     {
         // Copied once at initialisation, so later changes to ElementosPorPaginaInicial do not
         // affect the table.
-        estadoTabla.ElementosPagina = ElementosPorPaginaInicial;
+        estado.ElementosPagina = ElementosPorPaginaInicial;
         
         // Column labels come first, then filter labels, each group sorted separately and
         // lowercased to match the lowercase comparison in PreSearchFunc.
@@ -53,38 +51,38 @@ public partial class DalrazoTabla<T>
     /// Cycles the same column through None, Ascending, Descending and back to cleared; choosing a
     /// different column always starts at Ascending.
     /// </summary>
-    void AlternaOrdenacion(DatoColumna<T> p_dato)
+    void AlternaOrdenacion(InfoColumna<T> p_dato)
     {
-        if (estadoTabla.NombreColumnaOrdenacion == p_dato.Nombre)
+        if (estado.NombreColumnaOrdenacion == p_dato.Nombre)
         {
-            if (estadoTabla.DireccionOrdenacion == SortDirection.Descending)
+            if (estado.DireccionOrdenacion == SortDirection.Descending)
             {
-                estadoTabla.NombreColumnaOrdenacion = null;
-                estadoTabla.DireccionOrdenacion = SortDirection.None;
+                estado.NombreColumnaOrdenacion = null;
+                estado.DireccionOrdenacion = SortDirection.None;
             }
             else
             {
                 // Relies on the SortDirection enum order placing Descending right after Ascending.
-                estadoTabla.DireccionOrdenacion ++;
+                estado.DireccionOrdenacion ++;
             }
         }
         else
         {
-            estadoTabla.NombreColumnaOrdenacion = p_dato.Nombre;
-            estadoTabla.DireccionOrdenacion = SortDirection.Ascending;
+            estado.NombreColumnaOrdenacion = p_dato.Nombre;
+            estado.DireccionOrdenacion = SortDirection.Ascending;
         }
     }
     
     async Task RecargaTablaAsync()
     {
-        if (referenciaATablaMudBlazor is not null)
-            await referenciaATablaMudBlazor.ReloadServerData();
+        if (tabla is not null)
+            await RecargarDatos();
     }
     
     async Task LimpiaFiltrosAsync()
     {
         // Filters stay in the table with every value deselected; they are not removed.
-        foreach (var l_filtro in estadoTabla.EstadoFiltros)
+        foreach (var l_filtro in estado.EstadoFiltros)
             foreach (var l_valor in l_filtro.Valores)
                 l_valor.Seleccionado = false;
     
@@ -93,19 +91,19 @@ public partial class DalrazoTabla<T>
     
     void LimpiaBusquedas()
     {
-        estadoTabla.EstadoBusquedas.Clear();
+        estado.EstadoBusquedas.Clear();
     }
     
     void TerminaBusqueda(EstadoBusqueda p_estadoBusqueda)
     {
-        estadoTabla.EstadoBusquedas.Remove(p_estadoBusqueda);
+        estado.EstadoBusquedas.Remove(p_estadoBusqueda);
     }
     
     void TerminaBusqueda(TipoBusqueda p_tipo)
     {
-        var l_estadoBusqueda = estadoTabla.EstadoBusquedas.FirstOrDefault(c => c.TipoBusqueda == p_tipo);
+        var l_estadoBusqueda = estado.EstadoBusquedas.FirstOrDefault(c => c.TipoBusqueda == p_tipo);
         if (l_estadoBusqueda is not null)
-            estadoTabla.EstadoBusquedas.Remove(l_estadoBusqueda);
+            estado.EstadoBusquedas.Remove(l_estadoBusqueda);
     }
     
     /// <summary>
@@ -114,7 +112,7 @@ public partial class DalrazoTabla<T>
     /// </summary>
     async Task CambiaFiltrosAsync()
     {
-        estadoTabla.Pagina = 0;
+        estado.Pagina = 0;
         await RecargaTablaAsync();
     }
     
@@ -124,19 +122,19 @@ public partial class DalrazoTabla<T>
     
     async Task CambiaPaginadorAsync()
     {
-        estadoTabla.Pagina = 0;
+        estado.Pagina = 0;
         await RecargaTablaAsync();
     }
     
-    void AnadeBusqueda(DatoColumna<T>? p_columna, bool p_esFiltroExterno, bool p_esBusquedaExterna)
+    void AnadeBusqueda(InfoColumna<T>? p_columna, bool p_esFiltroExterno, bool p_esBusquedaExterna)
     {
         if (p_columna is null)
             return;
     
         // At most one search per column; a repeated column is ignored.
-        if (!estadoTabla.EstadoBusquedas.Any(c => c.NombreColumna == p_columna.Nombre))
+        if (!estado.EstadoBusquedas.Any(c => c.NombreColumna == p_columna.Nombre))
         {
-            estadoTabla.EstadoBusquedas.Add(
+            estado.EstadoBusquedas.Add(
                 new()
                 {
                     TipoBusqueda = TipoBusqueda.Contiene,
@@ -152,11 +150,11 @@ public partial class DalrazoTabla<T>
         }
     }
     
-    public async Task AnadeBusqueda(DatoColumna<T>? p_columna) =>
+    public async Task AnadeBusqueda(InfoColumna<T>? p_columna) =>
     
         await AnadeBusquedaAsync(p_columna);
     
-    async Task AnadeBusquedaAsync(DatoColumna<T>? p_columna)
+    async Task AnadeBusquedaAsync(InfoColumna<T>? p_columna)
     {
         // Called as an external filter, so the new search starts selected and no render is
         // requested before the reload.
@@ -177,9 +175,9 @@ public partial class DalrazoTabla<T>
     {
         // A filter already present is neither replaced nor reloaded, so its selection is not
         // updated by a second call.
-        if (!estadoTabla.EstadoFiltros.Any(c => c.Nombre == p_filtro.Nombre))
+        if (!estado.EstadoFiltros.Any(c => c.Nombre == p_filtro.Nombre))
         {
-            estadoTabla.EstadoFiltros.Add(
+            estado.EstadoFiltros.Add(
                 new()
                 {
                     Nombre = p_filtro.Nombre,
@@ -205,7 +203,7 @@ public partial class DalrazoTabla<T>
     
     async Task AplicaDatosDeBusqueda()
     {
-        estadoTabla.Pagina = 0;
+        estado.Pagina = 0;
         await RecargaTablaAsync();
     }
     
@@ -219,9 +217,9 @@ public partial class DalrazoTabla<T>
     
     async Task ElementosPorPaginaHasChanged(int p_elementosPorPagina)
     {
-        if (estadoTabla.ElementosPagina != p_elementosPorPagina)
+        if (estado.ElementosPagina != p_elementosPorPagina)
         {
-            estadoTabla.ElementosPagina = p_elementosPorPagina;
+            estado.ElementosPagina = p_elementosPorPagina;
             await RecargaTablaAsync();
         }
     }
@@ -262,13 +260,13 @@ public partial class DalrazoTabla<T>
     {
         string l_textoABuscar = p_texto?.ToLower()!;
     
-        var l_columna = Columnas.FirstOrDefault(c => !estadoTabla.EstadoBusquedas.Any(b => b.NombreColumna == c.Nombre) && (c.Etiqueta.ToLower() == l_textoABuscar || l_textoABuscar == null));
+        var l_columna = Columnas.FirstOrDefault(c => !estado.EstadoBusquedas.Any(b => b.NombreColumna == c.Nombre) && (c.Etiqueta.ToLower() == l_textoABuscar || l_textoABuscar == null));
         if (l_columna is not null)
             return new BusquedaDataGrid<T>() { DataGridColumn = l_columna };
     
     
         // Throws when no unused column or filter matches the text.
-        var l_filtro = Filtros.FirstOrDefault(c => !estadoTabla.EstadoFiltros.Any(b => b.Nombre == c.Nombre) && (c.Etiqueta.ToLower() == l_textoABuscar || l_textoABuscar == null))
+        var l_filtro = Filtros.FirstOrDefault(c => !estado.EstadoFiltros.Any(b => b.Nombre == c.Nombre) && (c.Etiqueta.ToLower() == l_textoABuscar || l_textoABuscar == null))
             ?? throw new Exception("No se ha encontrado filtro o valor");
     
         return new BusquedaDataGrid<T>() { DataGridFilter = l_filtro };
@@ -277,8 +275,8 @@ public partial class DalrazoTabla<T>
     
     void TerminaOrdenacion()
     {
-        estadoTabla.DireccionOrdenacion = SortDirection.None;
-        estadoTabla.NombreColumnaOrdenacion = null;
+        estado.DireccionOrdenacion = SortDirection.None;
+        estado.NombreColumnaOrdenacion = null;
     }
 
 }

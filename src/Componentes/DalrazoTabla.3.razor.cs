@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Dalrazo.Filtros;
+using Dalrazo.Core.Filtros;
 
 namespace Dalrazo.Blazor.Componentes
 {
@@ -11,7 +11,7 @@ namespace Dalrazo.Blazor.Componentes
     /// Server-paged, sortable grid that caches the last page and the filter state it returned, and
     /// reloads only when paging, sort or a reload request changes.
     /// </summary>
-    public class DalrazoTabla<T> : ComponentBase
+    public partial class DalrazoTabla<T> : ComponentBase
     {
         #region Props
         [Inject]
@@ -85,12 +85,12 @@ namespace Dalrazo.Blazor.Componentes
             builder.AddAttribute(8, "FixedHeader", true);
             // MudTable calls this for every page, sort or page-size change and on
             // ReloadServerData.
-            builder.AddAttribute(9, "ServerData", new System.Func<TableState, Task<TableData<T>>>(_CargarDatos));
+            builder.AddAttribute(9, "ServerData", new System.Func<TableState, CancellationToken, Task<TableData<T>>>((p_estado, _) => _CargarDatos(p_estado)));
             builder.AddAttribute(10, "HorizontalScrollbar", true);
             builder.AddAttribute(11, "Loading", cargando);
             builder.AddAttribute(12, "LoadingProgressColor", Color.Primary);
-            // Matches the first pager option, so the page-size selector starts on a listed value.
-            builder.AddAttribute(13, "RowsPerPage", 10);
+            // Defaults to the first pager option, so the page-size selector starts on a listed value.
+            builder.AddAttribute(13, "RowsPerPage", ElementosPorPaginaInicial);
             builder.AddAttribute(14, "SelectOnRowClick", false);
             // Row selection is off, so a click only goes through _ClickFila.
             builder.AddAttribute(15, "OnRowClick", EventCallback.Factory.Create<TableRowClickEventArgs<T>>(this, _ClickFila));
@@ -112,7 +112,7 @@ namespace Dalrazo.Blazor.Componentes
             builder.AddAttribute(144, "PagerContent", (RenderFragment)(b1 =>
             {
                 b1.OpenComponent<MudTablePager>(145);
-                b1.AddAttribute(146, "PageSizeOptions", new int[] { 10, 20, 50, 100 });
+                b1.AddAttribute(146, "PageSizeOptions", OpcionesDeElementosPorPagina.ToArray());
                 b1.CloseComponent();
             }));
             // tabla is only set after the first render. RecargarDatos and NuevaBusqueda
@@ -139,76 +139,79 @@ namespace Dalrazo.Blazor.Componentes
             builder.AddAttribute(20, "Style", "align-items: center;");
             builder.AddAttribute(21, "ChildContent", (RenderFragment)(b1 =>
             {
-                //Columna sobre la que se busca
-                b1.OpenComponent<MudSelect<InfoColumna<T>>>(22);
-                // Clearable is off, so the selection is expected to hold one value. First() throws
-                // on an empty selection.
-                b1.AddAttribute(23, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<InfoColumna<T>>>(this, (IEnumerable<InfoColumna<T>> seleccion) =>
+                if (Buscable)
                 {
-                    columnaBusqueda = seleccion.First();
-                }));
-                b1.AddAttribute(24, "Value", columnaBusqueda);
-                b1.AddAttribute(25, "Clearable", false);
-                b1.AddAttribute(26, "Class", "opcion-busqueda");
-                b1.AddAttribute(27, "Dense", true);
-                b1.AddAttribute(28, "Placeholder", "Toda la fila");
-                b1.AddAttribute(29, "FullWidth", false);
-                b1.AddAttribute(30, "ChildContent", (RenderFragment)(b2 =>
-                {
-                    b2.OpenComponent<MudSelectItem<InfoColumna<T>>>(31);
-                    // A null column means the search applies to the whole row. It is stored as a
-                    // null column name and label in EstadoBusqueda.
-                    b2.AddAttribute(32, "Value", (InfoColumna<T>?)null);
-                    b2.AddAttribute(33, "Style", "border-bottom: 1px solid var(--mud-palette-divider);");
-                    b2.AddAttribute(34, "ChildContent", (RenderFragment)(b3 => b3.AddContent(35, "Toda la fila")));
-                    b2.CloseComponent();
-
-                    foreach (var columna in columnasVisibles)
+                    //Columna sobre la que se busca
+                    b1.OpenComponent<MudSelect<InfoColumna<T>>>(22);
+                    // Clearable is off, so the selection is expected to hold one value. First() throws
+                    // on an empty selection.
+                    b1.AddAttribute(23, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<InfoColumna<T>>>(this, (IEnumerable<InfoColumna<T>> seleccion) =>
                     {
-                        b2.OpenComponent<MudSelectItem<InfoColumna<T>>>(36);
-                        b2.AddAttribute(37, "Value", columna);
-                        b2.AddAttribute(38, "ChildContent", (RenderFragment)(b3 => b3.AddContent(39, columna.Etiqueta)));
-                        b2.CloseComponent();
-                    }
-                }));
-                b1.CloseComponent();
-
-                //Tipo de busqueda
-                b1.OpenComponent<MudSelect<TipoBusqueda>>(41);
-                b1.AddAttribute(42, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<TipoBusqueda>>(this, (IEnumerable<TipoBusqueda> seleccion) =>
-                {
-                    tipoBusqueda = seleccion.First();
-                }));
-                b1.AddAttribute(43, "Value", tipoBusqueda);
-                b1.AddAttribute(44, "Clearable", false);
-                b1.AddAttribute(45, "Class", "opcion-busqueda");
-                b1.AddAttribute(46, "Dense", true);
-                b1.AddAttribute(47, "ChildContent", (RenderFragment)(b2 =>
-                {
-                    foreach (var tipo in Enum.GetValues(typeof(TipoBusqueda)).Cast<TipoBusqueda>())
+                        columnaBusqueda = seleccion.First();
+                    }));
+                    b1.AddAttribute(24, "Value", columnaBusqueda);
+                    b1.AddAttribute(25, "Clearable", false);
+                    b1.AddAttribute(26, "Class", "opcion-busqueda");
+                    b1.AddAttribute(27, "Dense", true);
+                    b1.AddAttribute(28, "Placeholder", "Toda la fila");
+                    b1.AddAttribute(29, "FullWidth", false);
+                    b1.AddAttribute(30, "ChildContent", (RenderFragment)(b2 =>
                     {
-                        b2.OpenComponent<MudSelectItem<TipoBusqueda>>(48);
-                        b2.AddAttribute(49, "Value", tipo);
-                        b2.AddAttribute(50, "ChildContent", (RenderFragment)(b3 => b3.AddContent(51, tipo.ToString().Humanize())));
+                        b2.OpenComponent<MudSelectItem<InfoColumna<T>>>(31);
+                        // A null column means the search applies to the whole row. It is stored as a
+                        // null column name and label in EstadoBusqueda.
+                        b2.AddAttribute(32, "Value", (InfoColumna<T>?)null);
+                        b2.AddAttribute(33, "Style", "border-bottom: 1px solid var(--mud-palette-divider);");
+                        b2.AddAttribute(34, "ChildContent", (RenderFragment)(b3 => b3.AddContent(35, "Toda la fila")));
                         b2.CloseComponent();
-                    }
-                }));
-                b1.CloseComponent();
 
-                //Campo de busqueda
-                b1.OpenComponent<MudTextField<string>>(53);
-                b1.AddAttribute(54, "ValueChanged", EventCallback.Factory.Create<string>(this, NuevaBusqueda));
-                b1.AddAttribute(55, "Placeholder", columnaBusqueda == null ? "Nueva busqueda" : "Nueva busqueda en " + columnaBusqueda.Etiqueta);
-                b1.AddAttribute(56, "Adornment", Adornment.None);
-                b1.AddAttribute(57, "AdornmentIcon", IconoBuscar);
-                b1.AddAttribute(58, "IconSize", Size.Medium);
-                b1.AddAttribute(59, "Class", "mt-0");
-                b1.AddComponentReferenceCapture(60, referencia => campoBusqueda = (MudTextField<string>)referencia);
-                b1.CloseComponent();
+                        foreach (var columna in columnasVisibles)
+                        {
+                            b2.OpenComponent<MudSelectItem<InfoColumna<T>>>(36);
+                            b2.AddAttribute(37, "Value", columna);
+                            b2.AddAttribute(38, "ChildContent", (RenderFragment)(b3 => b3.AddContent(39, columna.Etiqueta)));
+                            b2.CloseComponent();
+                        }
+                    }));
+                    b1.CloseComponent();
 
-                // The menu holds only the columns entry, so it is hidden entirely when that action
-                // is off.
-                if (AccionColumnasDisponible)
+                    //Tipo de busqueda
+                    b1.OpenComponent<MudSelect<TipoBusqueda>>(41);
+                    b1.AddAttribute(42, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<TipoBusqueda>>(this, (IEnumerable<TipoBusqueda> seleccion) =>
+                    {
+                        tipoBusqueda = seleccion.First();
+                    }));
+                    b1.AddAttribute(43, "Value", tipoBusqueda);
+                    b1.AddAttribute(44, "Clearable", false);
+                    b1.AddAttribute(45, "Class", "opcion-busqueda");
+                    b1.AddAttribute(46, "Dense", true);
+                    b1.AddAttribute(47, "ChildContent", (RenderFragment)(b2 =>
+                    {
+                        foreach (var tipo in TiposBusqueda)
+                        {
+                            b2.OpenComponent<MudSelectItem<TipoBusqueda>>(48);
+                            b2.AddAttribute(49, "Value", tipo);
+                            b2.AddAttribute(50, "ChildContent", (RenderFragment)(b3 => b3.AddContent(51, tipo.ToString().Humanize())));
+                            b2.CloseComponent();
+                        }
+                    }));
+                    b1.CloseComponent();
+
+                    //Campo de busqueda
+                    b1.OpenComponent<MudTextField<string>>(53);
+                    b1.AddAttribute(54, "ValueChanged", EventCallback.Factory.Create<string>(this, NuevaBusqueda));
+                    b1.AddAttribute(55, "Placeholder", columnaBusqueda == null ? "Nueva busqueda" : "Nueva busqueda en " + columnaBusqueda.Etiqueta);
+                    b1.AddAttribute(56, "Adornment", Adornment.None);
+                    b1.AddAttribute(57, "AdornmentIcon", IconoBuscar);
+                    b1.AddAttribute(58, "IconSize", Size.Medium);
+                    b1.AddAttribute(59, "Class", "mt-0");
+                    b1.AddComponentReferenceCapture(60, referencia => campoBusqueda = (MudTextField<string>)referencia);
+                    b1.CloseComponent();
+                }
+
+                // The menu holds the columns entry and the caller's Acciones, so it is hidden
+                // entirely when neither is there.
+                if (AccionColumnasDisponible || Acciones != null)
                 {
                     b1.OpenComponent<MudMenu>(61);
                     b1.AddAttribute(62, "Label", "Acciones");
@@ -221,11 +224,12 @@ namespace Dalrazo.Blazor.Componentes
                             b2.AddAttribute(66, "ChildContent", (RenderFragment)(b3 => b3.AddContent(67, "Columnas")));
                             b2.CloseComponent();
                         }
+                        b2.AddContent(224, Acciones);
                     }));
                     b1.CloseComponent();
                 }
 
-                if (Filtros.Count() > 0)
+                if (Filtrable || Filtros.Count() > 0)
                 {
                     b1.OpenComponent<MudButton>(68);
                     b1.AddAttribute(69, "ButtonType", ButtonType.Button);
@@ -237,6 +241,16 @@ namespace Dalrazo.Blazor.Componentes
                         filtrosAbiertos = !filtrosAbiertos;
                     }));
                     b1.AddAttribute(74, "ChildContent", (RenderFragment)(b2 => b2.AddContent(75, "Filtrar")));
+                    b1.CloseComponent();
+                }
+
+                if (Refrescable)
+                {
+                    b1.OpenComponent<MudButton>(225);
+                    b1.AddAttribute(226, "Variant", Variant.Outlined);
+                    b1.AddAttribute(227, "Color", Color.Primary);
+                    b1.AddAttribute(228, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, RecargarDatos));
+                    b1.AddAttribute(229, "ChildContent", (RenderFragment)(b2 => b2.AddContent(230, "Refrescar")));
                     b1.CloseComponent();
                 }
 
@@ -265,21 +279,21 @@ namespace Dalrazo.Blazor.Componentes
                         // A null column label means the search was made on the whole row.
                         var etiqueta = estadoBusqueda.EtiquetaColumna ?? "La fila";
 
-                        b2.OpenComponent<MudChip>(88);
+                        b2.OpenComponent<MudChip<string>>(88);
                         b2.AddAttribute(89, "CloseIcon", IconoCerrar);
                         // The chip is captured per search, so closing it removes that exact
                         // instance from EstadoBusquedas.
-                        b2.AddAttribute(90, "OnClose", EventCallback.Factory.Create<MudChip>(this, async (MudChip chip) => await EliminarBusqueda(estadoBusqueda)));
+                        b2.AddAttribute(90, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, async (MudChip<string> chip) => await EliminarBusqueda(estadoBusqueda)));
                         b2.AddAttribute(91, "Variant", Variant.Outlined);
                         b2.AddAttribute(92, "Color", Color.Primary);
                         b2.AddAttribute(93, "ChildContent", (RenderFragment)(b3 =>
                         {
                             b3.OpenComponent<MudCheckBox<bool>>(94);
                             b3.AddAttribute(95, "Style", "margin:0");
-                            b3.AddAttribute(96, "Checked", estadoBusqueda.Seleccionado);
+                            b3.AddAttribute(96, "Value", estadoBusqueda.Seleccionado);
                             // The checkbox flips Seleccionado and reloads, so a search can be
                             // turned off without removing it.
-                            b3.AddAttribute(97, "CheckedChanged", EventCallback.Factory.Create<bool>(this, async (bool marcado) => await ToggleBusqueda(estadoBusqueda)));
+                            b3.AddAttribute(97, "ValueChanged", EventCallback.Factory.Create<bool>(this, async (bool marcado) => await ToggleBusqueda(estadoBusqueda)));
                             b3.CloseComponent();
 
                             b3.OpenElement(99, "span");
@@ -379,7 +393,7 @@ namespace Dalrazo.Blazor.Componentes
         private void RenderPanelFiltros(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudDrawer>(148);
-            builder.AddAttribute(149, "DisableOverlay", true);
+            builder.AddAttribute(149, "Overlay", false);
             builder.AddAttribute(150, "Elevation", 1);
             builder.AddAttribute(151, "Variant", DrawerVariant.Temporary);
             builder.AddAttribute(152, "Anchor", Anchor.Right);
@@ -417,12 +431,12 @@ namespace Dalrazo.Blazor.Componentes
                     foreach (var v_filtro in estado.EstadoFiltros)
                     {
                         b2.OpenComponent<MudExpansionPanels>(172);
-                        b2.AddAttribute(173, "DisableBorders", true);
+                        b2.AddAttribute(173, "Outlined", false);
                         b2.AddAttribute(174, "Elevation", 0);
                         b2.AddAttribute(175, "ChildContent", (RenderFragment)(b3 =>
                         {
                             b3.OpenComponent<MudExpansionPanel>(176);
-                            b3.AddAttribute(177, "IsInitiallyExpanded", true);
+                            b3.AddAttribute(177, "Expanded", true);
                             b3.AddAttribute(178, "Style", "background:transparent;");
                             b3.AddAttribute(179, "TitleContent", (RenderFragment)(b4 =>
                             {
@@ -486,8 +500,8 @@ namespace Dalrazo.Blazor.Componentes
                 builder.OpenComponent<MudCheckBox<bool>>(202);
                 builder.AddAttribute(203, "Color", Color.Inherit);
                 builder.AddAttribute(204, "Dense", true);
-                builder.AddAttribute(205, "Checked", v_valor.Seleccionado);
-                builder.AddAttribute(206, "CheckedChanged", EventCallback.Factory.Create<bool>(this, async (bool marcado) => await ToggleFiltros(v_valor)));
+                builder.AddAttribute(205, "Value", v_valor.Seleccionado);
+                builder.AddAttribute(206, "ValueChanged", EventCallback.Factory.Create<bool>(this, async (bool marcado) => await ToggleFiltros(v_valor)));
                 builder.AddAttribute(207, "ChildContent", (RenderFragment)(b1 =>
                 {
                     b1.AddContent(208, v_valor.Valor);
@@ -562,9 +576,21 @@ namespace Dalrazo.Blazor.Componentes
 
 
         #region Eventos
+        /// <summary>
+        /// Clauses joined by ";": a selected search is "columna:tipo:texto" (column name, empty for a
+        /// whole-row search; the TipoBusqueda name in lower case; the text), and a filter with ticked
+        /// values is "filtro:valor1|valor2". For example "Nombre:contiene:ana;Ciudad:Lugo|Vigo".
+        /// </summary>
         private Condicion CreaCondicion()
         {
-            return Condicion.Crea("");
+            var l_busquedas = estado.EstadoBusquedas
+                .Where(b => b.Seleccionado)
+                .Select(b => b.NombreColumna + ":" + b.TipoBusqueda.ToString().ToLower() + ":" + b.Busqueda);
+            var l_filtros = estado.EstadoFiltros
+                .Where(f => f.Valores.Any(v => v.Seleccionado))
+                .Select(f => f.Nombre + ":" + string.Join("|", f.Valores.Where(v => v.Seleccionado).Select(v => v.Valor)));
+
+            return Condicion.Crea(string.Join(";", l_busquedas.Concat(l_filtros)));
         }
 
         /// <summary>
@@ -719,8 +745,7 @@ namespace Dalrazo.Blazor.Componentes
                 TipoBusqueda = tipoBusqueda,
             });
 
-            // Unlike RecargarDatos, this reload does not set actualizarDatos first.
-            await tabla!.ReloadServerData();
+            await RecargarDatos();
 
             // The field is cleared in the background after a short delay. The handler does not
             // wait for it.

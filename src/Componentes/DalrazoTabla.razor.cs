@@ -18,12 +18,6 @@ public partial class DalrazoTabla<T>
     public Func<DatosDeTabla<T>, Task> BusquedaDeDatosPaginados { get; set; } = default!;
 
     [Parameter]
-    public IEnumerable<DatoColumna<T>> Columnas { get; set; } = default!;
-
-    [Parameter]
-    public IEnumerable<DatoFiltro> Filtros { get; set; } = default!;
-
-    [Parameter]
     public bool Filtrable { get; set; }
     
     /// <summary>
@@ -40,7 +34,7 @@ public partial class DalrazoTabla<T>
     public bool Buscable { get; set; }
     
     [Parameter]
-    public int ElementosPorPaginaInicial { get; set; }    
+    public int ElementosPorPaginaInicial { get; set; } = 10;
     
     /// <summary>
     /// Defaults to true, so a table is treated as push-reloaded unless the host turns it off.

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Dalrazo.Core.Inyecciones;
 
 namespace Dalrazo.Blazor.Componentes;
 
@@ -78,7 +77,7 @@ public class DalrazoTablaAccionColumnas<T> : ComponentBase
             // InfoColumna's equality. Hidden chips therefore keep the order of Columnas.
             foreach (var column in Columnas.Where(c => !ColumnasVisibles.Contains(c)))
             {
-                papel.OpenComponent<MudChip>(18);
+                papel.OpenComponent<MudChip<string>>(18);
                 papel.AddAttribute(19, "Style", "width: calc(100% - 10px)");
                 papel.AddAttribute(20, "CloseIcon", IconoFlechaDerecha);
                 // This mutates the ColumnasVisibles list in place. The caller shares the same list
@@ -161,7 +160,7 @@ public class DalrazoTablaAccionColumnas<T> : ComponentBase
                 // index.
                 int index = ColumnasVisibles.IndexOf(column);
 
-                papel.OpenComponent<MudChip>(63);
+                papel.OpenComponent<MudChip<string>>(63);
                 papel.AddAttribute(64, "Color", Color.Primary);
                 papel.AddAttribute(65, "Style", "width:calc(100% - 10px)");
                 papel.AddAttribute(66, "CloseIcon", IconoFlechaIzquierda);
