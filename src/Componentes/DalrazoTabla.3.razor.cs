@@ -747,13 +747,13 @@ namespace Dalrazo.Blazor.Componentes
 
             await RecargarDatos();
 
-            // The field is cleared in the background after a short delay. The handler does not
-            // wait for it.
+            // The field is cleared in the background after a short delay, on the renderer's
+            // dispatcher. The handler does not wait for it.
             _ = Task.Run(async () =>
             {
                 await Task.Delay(10);
 
-                await campoBusqueda!.Clear();
+                await InvokeAsync(campoBusqueda!.Clear);
             });
         }
 
