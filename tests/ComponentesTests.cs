@@ -74,10 +74,10 @@ public class ComponentesTests
         l_chip("B").Click();
         Assert.Equal("CAB", l_orden());
 
-        var l_botones = l_dialogo.FindAll(".mud-grid-item-xs-2 button");
-        l_botones[1].Click();
+        var l_boton = (int p_indice) => l_dialogo.FindAll(".mud-grid-item-xs-2 button")[p_indice];
+        l_boton(1).Click();
         Assert.Equal("", l_orden());
-        l_botones[0].Click();
+        l_boton(0).Click();
         Assert.Equal("ABC", l_orden());
     }
 

@@ -160,9 +160,9 @@ public class DalrazoTablaTests
             .Add(c => c.CrearFila, () => { l_hechos.Add("crear"); return Task.CompletedTask; })
             .Add(c => c.ClickFila, a => { l_hechos.Add("click " + a.Item!.Nombre); return Task.CompletedTask; }));
 
-        var l_botones = l_tabla.FindAll("tbody tr")[1].QuerySelectorAll("button");
-        l_botones[0].Click();
-        l_botones[1].Click();
+        var l_boton = (int p_indice) => l_tabla.FindAll("tbody tr")[1].QuerySelectorAll("button")[p_indice];
+        l_boton(0).Click();
+        l_boton(1).Click();
         l_tabla.FindAll("button").First(b => b.TextContent.Contains("Nuevo")).Click();
         l_tabla.FindAll("tbody tr")[0].Click(new MouseEventArgs { Detail = 1 });
         l_tabla.FindAll("tbody tr")[0].Click(new MouseEventArgs { Detail = 2 });
