@@ -16,7 +16,7 @@ public partial class DalrazoTabla<T>
     /// The MudBlazor table state passed in is not read; paging, sorting and searches come from
     /// estado instead.
     /// </summary>
-    async Task<TableData<T>> CargaDatosDeTabla(TableState p_estadoMudBlazor)
+    async Task<TableData<T>> CargaDatosDeTabla(TableState p_estadoTablaMudBlazor)
     {
         
         var resultado = new DatosDeTabla<T>
