@@ -69,6 +69,11 @@ public class DalrazoTablaTests
 
         Selecciona(l_contexto, l_tabla.Find(".mud-table-pagination .mud-select"), "20");
         l_tabla.WaitForAssertion(() => Assert.Equal(20, llamadas.Last().Elementos));
+
+        // A re-render keeps the chosen size, so the next page still asks for 20.
+        l_tabla.Render();
+        l_tabla.Find("button[aria-label='Next page']").Click();
+        l_tabla.WaitForAssertion(() => Assert.Equal(new Llamada("", "", 2, 20), llamadas.Last()));
     }
 
     [Fact]

@@ -89,8 +89,9 @@ namespace Dalrazo.Blazor.Componentes
             builder.AddAttribute(10, "HorizontalScrollbar", true);
             builder.AddAttribute(11, "Loading", cargando);
             builder.AddAttribute(12, "LoadingProgressColor", Color.Primary);
-            // Defaults to the first pager option, so the page-size selector starts on a listed value.
-            builder.AddAttribute(13, "RowsPerPage", ElementosPorPaginaInicial);
+            // The size kept in estado: it starts at ElementosPorPaginaInicial and then follows the
+            // pager, so a re-render keeps the user's choice.
+            builder.AddAttribute(13, "RowsPerPage", estado.ElementosPagina);
             builder.AddAttribute(14, "SelectOnRowClick", false);
             // Row selection is off, so a click only goes through _ClickFila.
             builder.AddAttribute(15, "OnRowClick", EventCallback.Factory.Create<TableRowClickEventArgs<T>>(this, _ClickFila));
