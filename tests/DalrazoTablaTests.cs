@@ -121,11 +121,11 @@ public class DalrazoTablaTests
         await using var l_contexto = new Contexto();
         var l_tabla = Renderiza(l_contexto, p => p.Add(c => c.Filtrable, true).Add(c => c.Refrescable, true));
 
-        l_tabla.FindAll("button").First(b => b.TextContent.Contains("Filtrar")).Click();
+        await l_tabla.FindAll("button").First(b => b.TextContent.Contains("Filtrar")).ClickAsync(new());
         var l_valores = () => l_tabla.FindAll(".mud-drawer .mud-checkbox");
         Assert.Equal(5, l_valores().Count);
         Assert.Contains("Lugo (12)", l_valores()[0].TextContent);
-        l_tabla.FindAll(".mud-drawer .mud-typography").First(t => t.TextContent == "Mostrar más").Click();
+        await l_tabla.FindAll(".mud-drawer .mud-typography").First(t => t.TextContent == "Mostrar más").ClickAsync(new());
         Assert.Equal(7, l_valores().Count);
 
         l_tabla.Find(".mud-drawer input[type=checkbox]").Change(true);
@@ -166,11 +166,12 @@ public class DalrazoTablaTests
             .Add(c => c.ClickFila, a => { l_hechos.Add("click " + a.Item!.Nombre); return Task.CompletedTask; }));
 
         var l_boton = (int p_indice) => l_tabla.FindAll("tbody tr")[1].QuerySelectorAll("button")[p_indice];
-        l_boton(0).Click();
-        l_boton(1).Click();
-        l_tabla.FindAll("button").First(b => b.TextContent.Contains("Nuevo")).Click();
-        l_tabla.FindAll("tbody tr")[0].Click(new MouseEventArgs { Detail = 1 });
-        l_tabla.FindAll("tbody tr")[0].Click(new MouseEventArgs { Detail = 2 });
+        // Click only starts the event; awaiting ClickAsync lets each handler finish first.
+        await l_boton(0).ClickAsync(new());
+        await l_boton(1).ClickAsync(new());
+        await l_tabla.FindAll("button").First(b => b.TextContent.Contains("Nuevo")).ClickAsync(new());
+        await l_tabla.FindAll("tbody tr")[0].ClickAsync(new MouseEventArgs { Detail = 1 });
+        await l_tabla.FindAll("tbody tr")[0].ClickAsync(new MouseEventArgs { Detail = 2 });
 
         Assert.Equal(new[] { "ver Fila2", "editar Fila2", "crear", "click Fila1", "click Fila1", "ver Fila1" }, l_hechos);
     }
@@ -182,7 +183,7 @@ public class DalrazoTablaTests
         await using var l_contexto = new Contexto();
         var l_tabla = Renderiza(l_contexto, p => p.Add(c => c.EditarFila, f => { l_editada = f; return Task.CompletedTask; }));
 
-        l_tabla.FindAll("tbody tr")[2].Click(new MouseEventArgs { Detail = 2 });
+        await l_tabla.FindAll("tbody tr")[2].ClickAsync(new MouseEventArgs { Detail = 2 });
 
         Assert.Equal("Fila3", l_editada?.Nombre);
     }
