@@ -234,11 +234,11 @@ public partial class DalrazoTabla<T>
             : string.Join(", ", p_estadoFiltro.Valores.Where(c => c.Seleccionado).Select(dato => dato.Valor));
     
     /// <summary>
-    /// Both branches build the same text, so a single selection is also pluralised.
+    /// A single selection keeps the label as it is; any other count pluralises it.
     /// </summary>
     string MultiSelectionText(EstadoFiltro p_estadoFiltro) =>
         p_estadoFiltro.Valores.Count(c => c.Seleccionado) == 1
-            ? p_estadoFiltro.Valores.Count(c => c.Seleccionado) + " de " + p_estadoFiltro.Valores.Count + " " + p_estadoFiltro.Etiqueta.Pluralize()
+            ? p_estadoFiltro.Valores.Count(c => c.Seleccionado) + " de " + p_estadoFiltro.Valores.Count + " " + p_estadoFiltro.Etiqueta
             : p_estadoFiltro.Valores.Count(c => c.Seleccionado) + " de " + p_estadoFiltro.Valores.Count + " " + p_estadoFiltro.Etiqueta.Pluralize();
     
     static IEnumerable<DatoFiltro> GeneraFiltrosParaFormatoColeccion(IEnumerable<EstadoFiltro> p_estadoFiltros) =>

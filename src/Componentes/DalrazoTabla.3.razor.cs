@@ -748,14 +748,11 @@ namespace Dalrazo.Blazor.Componentes
 
             await RecargarDatos();
 
-            // The field is cleared in the background after a short delay, on the renderer's
-            // dispatcher. The handler does not wait for it.
-            _ = Task.Run(async () =>
-            {
-                await Task.Delay(10);
+            // The field is cleared after a short delay. The handler waits for it on the renderer's
+            // dispatcher, so a failure reaches the renderer instead of a discarded task.
+            await Task.Delay(10);
 
-                await InvokeAsync(campoBusqueda!.Clear);
-            });
+            await campoBusqueda!.Clear();
         }
 
         /// <summary>
