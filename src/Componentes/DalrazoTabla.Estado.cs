@@ -258,7 +258,7 @@ public partial class DalrazoTabla<T>
     /// </summary>
     BusquedaDataGrid<T> PreSearchFunc(string? p_texto)
     {
-        string l_textoABuscar = p_texto?.ToLower()!;
+        string? l_textoABuscar = p_texto?.ToLower();
     
         var l_columna = Columnas.FirstOrDefault(c => !estado.EstadoBusquedas.Any(b => b.NombreColumna == c.Nombre) && (c.Etiqueta.ToLower() == l_textoABuscar || l_textoABuscar == null));
         if (l_columna is not null)

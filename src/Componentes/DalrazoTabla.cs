@@ -15,26 +15,26 @@ namespace Dalrazo.Blazor.Componentes
     {
         #region Props
         [Inject]
-        MudBlazor.IDialogService? Dialogs { get; set; }
+        IDialogService? Dialogs { get; set; }
 
         [Parameter]
-        public System.Func<T, Task>? EditarFila { get; set; }
+        public Func<T, Task>? EditarFila { get; set; }
 
         [Parameter]
-        public System.Func<T, Task>? VerFila { get; set; }
+        public Func<T, Task>? VerFila { get; set; }
 
         [Parameter]
-        public System.Func<Task>? CrearFila { get; set; }
+        public Func<Task>? CrearFila { get; set; }
 
         [Parameter]
-        public System.Func<TableRowClickEventArgs<T>, Task>? ClickFila { get; set; }
+        public Func<TableRowClickEventArgs<T>, Task>? ClickFila { get; set; }
 
         /// <summary>
         /// Called with the condition, the ordering, the one-based page number and the page size. It
         /// must be set, because the first load always invokes it.
         /// </summary>
         [Parameter]
-        public System.Func<Condicion, Ordenacion, int, int, Task<DatosTabla<T>>>? CargaDeDatos { get; set; }
+        public Func<Condicion, Ordenacion, int, int, Task<DatosTabla<T>>>? CargaDeDatos { get; set; }
 
         [Parameter]
         public IEnumerable<InfoColumna<T>> Columnas { get; set; } = new List<InfoColumna<T>>();
@@ -85,7 +85,7 @@ namespace Dalrazo.Blazor.Componentes
             builder.AddAttribute(8, "FixedHeader", true);
             // MudTable calls this for every page, sort or page-size change and on
             // ReloadServerData.
-            builder.AddAttribute(9, "ServerData", new System.Func<TableState, CancellationToken, Task<TableData<T>>>((p_estado, _) => _CargarDatos(p_estado)));
+            builder.AddAttribute(9, "ServerData", new Func<TableState, CancellationToken, Task<TableData<T>>>((p_estado, _) => _CargarDatos(p_estado)));
             builder.AddAttribute(10, "HorizontalScrollbar", true);
             builder.AddAttribute(11, "Loading", cargando);
             builder.AddAttribute(12, "LoadingProgressColor", Color.Primary);
@@ -600,9 +600,9 @@ namespace Dalrazo.Blazor.Componentes
         /// </summary>
         private Ordenacion CreaOrdenacion()
         {
-            if (!string.IsNullOrEmpty(estado.NombreColumnaOrdenacion) && estado.DireccionOrdenacion != MudBlazor.SortDirection.None)
+            if (!string.IsNullOrEmpty(estado.NombreColumnaOrdenacion) && estado.DireccionOrdenacion != SortDirection.None)
             {
-                return Ordenacion.Crea(estado.NombreColumnaOrdenacion + ":" + (estado.DireccionOrdenacion == MudBlazor.SortDirection.Ascending ? "asc" : "desc"));
+                return Ordenacion.Crea(estado.NombreColumnaOrdenacion + ":" + (estado.DireccionOrdenacion == SortDirection.Ascending ? "asc" : "desc"));
             }
 
             return Ordenacion.Crea("");
@@ -698,7 +698,7 @@ namespace Dalrazo.Blazor.Componentes
             return new TableData<T>()
             {
                 Items = datos!.Datos,
-                TotalItems = datos!.TotalElementos,
+                TotalItems = datos.TotalElementos,
             };
         }
 
@@ -784,8 +784,8 @@ namespace Dalrazo.Blazor.Componentes
             await RecargarDatos();
         }
 
-        MudBlazor.MudTextField<string>? campoBusqueda;
-        MudBlazor.MudTable<T>? tabla;
+        MudTextField<string>? campoBusqueda;
+        MudTable<T>? tabla;
         TipoBusqueda tipoBusqueda = TipoBusqueda.Contiene;
         InfoColumna<T>? columnaBusqueda;
 
@@ -796,15 +796,15 @@ namespace Dalrazo.Blazor.Componentes
         private async Task ClickAccionColumnas()
         {
             var parameters = new DialogParameters();
-            parameters.Add("Columnas", this.Columnas);
-            parameters.Add("ColumnasVisibles", this.columnasVisibles);
+            parameters.Add("Columnas", Columnas);
+            parameters.Add("ColumnasVisibles", columnasVisibles);
 
             var dialog = Dialogs!.Show<DalrazoTablaAccionColumnas<T>>("Elegir columnas", parameters, new DialogOptions()
             {
                 CloseButton = true,
                 MaxWidth = MaxWidth.Medium,
             });
-            var result = await dialog.Result;
+            await dialog.Result;
         }
 
 
@@ -821,7 +821,7 @@ namespace Dalrazo.Blazor.Componentes
                 CloseButton = true,
                 MaxWidth = MaxWidth.Medium,
             });
-            var result = await dialog.Result;
+            await dialog.Result;
 
         }
         #endregion

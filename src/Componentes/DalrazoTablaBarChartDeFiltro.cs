@@ -29,7 +29,7 @@ public class DalrazoTablaBarChartDeFiltro<T> : ComponentBase
     }
 
     protected override async Task OnParametersSetAsync()
-            {
+    {
         await base.OnParametersSetAsync();
 
         // Keeps the first ten entries in list order, without sorting here, and sums the rest into
