@@ -8,7 +8,7 @@ namespace Dalrazo.Blazor.Componentes;
 
 public partial class DalrazoTabla<T>
 {
-    readonly List<DatoValorDeFiltro> sinFiltros = new(0);
+    readonly List<DatoValorDeFiltro> sinValores = new(0);
     List<string> sugerenciasDeBusqueda = new();
     readonly List<T> tablaVacia = new(0);
 
@@ -182,7 +182,7 @@ public partial class DalrazoTabla<T>
                 {
                     Nombre = p_filtro.Nombre,
                     Etiqueta = p_filtro.Etiqueta,
-                    Valores = (p_filtro.Valores ?? sinFiltros)
+                    Valores = (p_filtro.Valores ?? sinValores)
                         .Select(c => new EstadoValorDeFiltro { Valor = c.Valor, Cantidad = c.Cantidad, Seleccionado = p_valoresSeleccionados.Contains(c.Valor) })
                         .ToList()
                 });

@@ -474,22 +474,22 @@ namespace Dalrazo.Blazor.Componentes
         /// values it shows five and the link when collapsed, and seven plus "Mostrar menos" when
         /// expanded. With exactly five the loop ends before the check, so no link appears.
         /// </summary>
-        private void RenderValoresDeFiltro(RenderTreeBuilder builder, EstadoFiltro v_filtro)
+        private void RenderValoresDeFiltro(RenderTreeBuilder builder, EstadoFiltro p_filtro)
         {
             //Sin expandir solo se muestran los cinco primeros valores
             int mostrados = 0;
 
-            foreach (var v_valor in v_filtro.Valores)
+            foreach (var v_valor in p_filtro.Valores)
             {
                 // Reached only when a sixth value exists.
-                if (mostrados == 5 && !v_filtro.Expandido)
+                if (mostrados == 5 && !p_filtro.Expandido)
                 {
                     builder.OpenComponent<MudText>(193);
                     builder.AddAttribute(194, "Inline", false);
                     builder.AddAttribute(195, "Typo", Typo.h5);
                     builder.AddAttribute(196, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs e) =>
                     {
-                        v_filtro.Expandido = true;
+                        p_filtro.Expandido = true;
                     }));
                     builder.AddAttribute(197, "Style", "cursor:pointer;");
                     builder.AddAttribute(198, "ChildContent", (RenderFragment)(b1 => b1.AddContent(199, "Mostrar más")));
@@ -525,14 +525,14 @@ namespace Dalrazo.Blazor.Componentes
             }
 
             // mostrados only passes 5 when expanded, because the collapsed branch breaks at 5.
-            if (mostrados > 5 && v_filtro.Expandido)
+            if (mostrados > 5 && p_filtro.Expandido)
             {
                 builder.OpenComponent<MudText>(217);
                 builder.AddAttribute(218, "Inline", false);
                 builder.AddAttribute(219, "Typo", Typo.h5);
                 builder.AddAttribute(220, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, (MouseEventArgs e) =>
                 {
-                    v_filtro.Expandido = false;
+                    p_filtro.Expandido = false;
                 }));
                 builder.AddAttribute(221, "Style", "cursor:pointer;");
                 builder.AddAttribute(222, "ChildContent", (RenderFragment)(b1 => b1.AddContent(223, "Mostrar menos")));

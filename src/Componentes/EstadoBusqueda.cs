@@ -6,9 +6,12 @@ public class EstadoBusqueda
 {
     public TipoBusqueda TipoBusqueda { get; set; }
 
-    public string EtiquetaColumna { get; set; } = default!;
+    /// <summary>
+    /// Null, like NombreColumna, for a search on the whole row.
+    /// </summary>
+    public string? EtiquetaColumna { get; set; }
 
-    public string NombreColumna { get; set; } = default!;
+    public string? NombreColumna { get; set; }
 
     public string? Busqueda { get; set; }
 

@@ -5,7 +5,8 @@ namespace Dalrazo.Blazor.Componentes;
 public class EstadoTabla
 {
     /// <summary>
-    /// Zero-based; reset to 0 whenever filters, searches or the page size change.
+    /// One-based, as passed to CargaDeDatos; reset to 0 whenever filters, searches or the page size
+    /// change.
     /// </summary>
     public int Pagina { get; set; }
 
